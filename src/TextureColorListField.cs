@@ -1,0 +1,59 @@
+using System;
+using UnityEngine;
+using UnityEngine.UIElements;
+
+[UxmlElement]
+public partial class TextureColorListField : CustomListField<TextureColorField>
+{
+    public event Action OnTextureColorChanged;
+    public TextureColorListField()
+    {
+        BuildUI();
+
+        // A new list starts with two bands at min values 0 and 0.1.
+        AddItem();
+        AddItem();
+    }
+
+
+    protected override void OnValueChanged()
+    {
+        // Neighbour bounds are recomputed before listeners are notified, so they see ordered
+        // limits.
+        UpdateMinMaxMinValues();
+        base.OnValueChanged();
+        OnTextureColorChanged?.Invoke();
+    }
+    protected override void AddItem()
+    {
+        // For example, the fourth band added (count 3) starts at min value 0.3.
+        TextureColorField textureColorField = new(ItemList.Count * 0.1f);
+        textureColorField.OnValueChanged += delegate (TextureColorStruct thing)
+        {
+            OnValueChanged();
+        };
+        ItemList.Add(textureColorField);
+        OnValueChanged();
+    }
+
+    public void UpdateMinMaxMinValues()
+    {
+        int count = ItemList.Count;
+        if (count == 0)
+        {
+            return;
+        }
+        // The first band's window starts at 0 and the last one's ends at 1; inner bounds chain
+        // between neighbours.
+        ItemList[0].MinMinValue = 0;
+        ItemList[count - 1].MaxMinValue = 1;
+
+        // Each band's ceiling is the next band's min and its floor is the previous band's min; the
+        // loop starts at 1, so band 0's ceiling and band 1's floor are not set here.
+        for (int i = 1; i < count-1; i++)
+        {
+            ItemList[i].MaxMinValue = ItemList[i+1].MinValue;
+            ItemList[i+1].MinMinValue = ItemList[i].MinValue;
+        }
+    }
+}

@@ -3,7 +3,6 @@ using Unity.Mathematics;
 using Unity.Collections;
 using Unity.Burst;
 using System.Runtime.InteropServices;
-using StructGen.AutogenerationAttributes;
 
 public class ComputeGPUNoiseDataNaive : ComputeGPUNoiseBase
 {

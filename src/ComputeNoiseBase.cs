@@ -3,7 +3,6 @@ using UnityEngine;
 using Unity.Mathematics;
 using Unity.Collections;
 using Unity.Burst;
-using StructGen.AutogenerationAttributes;
 
 public abstract class ComputeNoiseBase
 {
@@ -26,7 +25,8 @@ public abstract class ComputeNoiseBase
 
     /// <summary>
     /// Returns true when a new array was allocated. The comparison is against the stored container,
-    /// so passing that same container always yields false once an array exists.
+    /// the last one that sized the array, so passing that same container always yields false once
+    /// an array exists.
     /// </summary>
     protected bool UpdateResultsArray(NoiseDataContainer ndc)
     {
@@ -56,6 +56,7 @@ public abstract class ComputeNoiseBase
                 break;
         }
 
+        _noiseDataContainer = ndc;
         return true;
     }
 

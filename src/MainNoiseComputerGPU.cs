@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Unity.Collections;
 using System;
-using StructGen.AutogenerationAttributes;
 
 public class MainNoiseComputerGPU
 {

@@ -27,13 +27,30 @@ public partial class TextureColorListField : CustomListField<TextureColorField>
     protected override void AddItem()
     {
         // For example, the fourth band added (count 3) starts at min value 0.3.
-        TextureColorField textureColorField = new(ItemList.Count * 0.1f);
+        AddField(new TextureColorField(ItemList.Count * 0.1f));
+        OnValueChanged();
+    }
+
+    /// <summary>
+    /// Replaces the bands with the given ones, as a loaded texture holds them.
+    /// </summary>
+    public void SetColors(TextureColorStruct[] colors)
+    {
+        ItemList.Clear();
+        foreach (TextureColorStruct color in colors)
+        {
+            AddField(new TextureColorField(color));
+        }
+        OnValueChanged();
+    }
+
+    void AddField(TextureColorField textureColorField)
+    {
         textureColorField.OnValueChanged += delegate (TextureColorStruct thing)
         {
             OnValueChanged();
         };
         ItemList.Add(textureColorField);
-        OnValueChanged();
     }
 
     public void UpdateMinMaxMinValues()
@@ -48,9 +65,8 @@ public partial class TextureColorListField : CustomListField<TextureColorField>
         ItemList[0].MinMinValue = 0;
         ItemList[count - 1].MaxMinValue = 1;
 
-        // Each band's ceiling is the next band's min and its floor is the previous band's min; the
-        // loop starts at 1, so band 0's ceiling and band 1's floor are not set here.
-        for (int i = 1; i < count-1; i++)
+        // Each band's ceiling is the next band's min and its floor is the previous band's min.
+        for (int i = 0; i < count-1; i++)
         {
             ItemList[i].MaxMinValue = ItemList[i+1].MinValue;
             ItemList[i+1].MinMinValue = ItemList[i].MinValue;

@@ -162,6 +162,7 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
     {
         var list = GetTextureColorStructs();
         TexturePreview.OnTextureUpdate(list);
+        TexturePreview.SetMultiplyWithNoise(_multiplyWNoise.value);
     }
 
     private System.Collections.Generic.List<TextureColorStruct> GetTextureColorStructs()
@@ -175,13 +176,50 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
         return structArray;
     }
 
+    /// <summary>
+    /// Saves the editor's state under the name typed in the "Texture Name" field, which becomes
+    /// the current name, and lists it in the texture loader.
+    /// </summary>
     void SaveTextureData()
     {
+        TextureName = _textureNameField.value;
+        TextureData txd = new()
+        {
+            Name = TextureName,
+            TextureColors = GetTextureColorStructs().ToArray(),
+            MultiplyWithNoise = _multiplyWNoise.value,
+            NoiseName = _noiseData.NoiseName
+        };
+        SaveLoadSystem.SaveTextureData(txd);
+        UIManager.TextureLoader.TextureDataDict[TextureName] = txd;
     }
 
     void ReloadTextureFromFile()
     {
-        
+        TextureData txd = SaveLoadSystem.LoadTextureData(TextureName);
+        if (txd == null)
+        {
+            Debug.LogWarning($"No saved texture named '{TextureName}'");
+            return;
+        }
+        SetTextureData(txd);
+    }
+
+    /// <summary>
+    /// Takes on a texture's name, bands and toggle, and its noise where that is saved.
+    /// </summary>
+    public void SetTextureData(TextureData txd)
+    {
+        TextureName = txd.Name;
+        _textureNameField.SetValueWithoutNotify(txd.Name);
+        _multiplyWNoise.SetValueWithoutNotify(txd.MultiplyWithNoise);
+        // Raises OnTextureColorChanged, so the preview gets the bands and the toggle.
+        TextureColorFields.SetColors(txd.TextureColors);
+
+        if (txd.NoiseName != null && UIManager.Instance.Noises.TryGetValue(txd.NoiseName, out NoiseData noiseData))
+        {
+            GetNoise(noiseData);
+        }
     }
 
     public void Show()

@@ -21,6 +21,7 @@ public partial class TextureLoader : VisualElement, IToggleable
     public TextureLoader()
     {
         AddToClassList("center-screen");
+        TextureDataDict = SaveLoadSystem.LoadAllTextureData();
         BuildUI();
         BuildList();
     }
@@ -74,6 +75,14 @@ public partial class TextureLoader : VisualElement, IToggleable
         return ldElement;
     }
 
+    /// <summary>
+    /// Hands the picked texture to the texture editor.
+    /// </summary>
+    void SendTextData(TextureData txd)
+    {
+        UIManager.TextureEditorUI.SetTextureData(txd);
+    }
+
     void BuildUI()
     {
         VisualElement titleBar = new VisualElement();
@@ -103,6 +112,8 @@ public partial class TextureLoader : VisualElement, IToggleable
     
     public void Show()
     {
+        // Textures saved since the last opening are listed too.
+        BuildList();
         // Show and Hide check membership so repeated calls do not add the element twice.
         if (!_target.Contains(this))
         {

@@ -151,6 +151,11 @@ public partial class TexturePreview : VisualElement, IToggleable, IDisposable
         _textureColorsBuffer.SetData(txcList);
     }
 
+    public void SetMultiplyWithNoise(bool multiply)
+    {
+        _material.SetInt("_multiplyWithNoise", multiply ? 1 : 0);
+    }
+
     private void UpdateTextureColorBuffer(int count)
     {
         _textureColorsBuffer?.Dispose();

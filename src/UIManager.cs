@@ -83,12 +83,14 @@ public class UIManager : MonoBehaviour, INoiseGetter
         BenchmarkUI = new(Instantiate(Resources.Load<GameObject>("Prefabs/BenchQuad")));
         TextureEditorUI = new(CurrentNoiseData);
         NoiseLoader = new();
+        TextureLoader = new();
 
         //Per Target Instances
         NoiseLoader.Subscribe(this);
         // NoiseLoader sends its selection back through GetNoise, because this manager subscribes
         // as the noise getter.
         NoiseLoader.Target = _root;
+        TextureLoader.Target = _root;
 
         // Add the Button Sidebar to the UI
         MainButtons = MainButtons.Instance;

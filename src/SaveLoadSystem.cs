@@ -23,13 +23,15 @@ public static class SaveLoadSystem
         Directory.GetFiles(folder, "*.json").Select(Path.GetFileNameWithoutExtension).OrderBy(name => name, StringComparer.Ordinal);
 
     /// <summary>
-    /// Null for a file that does not parse as T.
+    /// Null for a missing file or one that does not parse as T.
     /// </summary>
     static T Load<T>(string folder, string name) where T : class
     {
+        string path = Path.Combine(folder, name + ".json");
+        if (!File.Exists(path)) return null;
         try
         {
-            return JsonUtility.FromJson<T>(File.ReadAllText(Path.Combine(folder, name + ".json")));
+            return JsonUtility.FromJson<T>(File.ReadAllText(path));
         }
         catch (ArgumentException)
         {

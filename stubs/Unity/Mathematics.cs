@@ -11,7 +11,6 @@ namespace Unity.Mathematics
         public bool Equals(uint3 other) => x == other.x && y == other.y && z == other.z;
         public override bool Equals(object obj) => obj is uint3 other && Equals(other);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => $"uint3({x}, {y}, {z})";
     }
 
     public struct float3
@@ -21,7 +20,7 @@ namespace Unity.Mathematics
         public static implicit operator float3(uint3 v) => new(v.x, v.y, v.z);
     }
 
-    public struct float4 : IEquatable<float4>
+    public struct float4
     {
         public float x, y, z, w;
         public float4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
@@ -32,12 +31,6 @@ namespace Unity.Mathematics
         public static implicit operator UnityEngine.Vector4(float4 v) => new(v.x, v.y, v.z, v.w);
         public static float4 operator +(float4 a, float4 b) => new(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
         public static float4 operator *(float4 a, float4 b) => new(a.x * b.x, a.y * b.y, a.z * b.z, a.w * b.w);
-        public static float4 operator /(float4 a, float4 b) => new(a.x / b.x, a.y / b.y, a.z / b.z, a.w / b.w);
-
-        public bool Equals(float4 other) => x == other.x && y == other.y && z == other.z && w == other.w;
-        public override bool Equals(object obj) => obj is float4 other && Equals(other);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-        public override string ToString() => $"float4({x}, {y}, {z}, {w})";
     }
 
     public struct int4 : IEquatable<int4>

@@ -233,19 +233,22 @@ namespace UnityEngine.UIElements
                 FloatField axis = new(axisLabel);
                 axis.RegisterValueChangedCallback(evt =>
                 {
-                    Vector4 changed = rawValue;
+                    float[] changed = Axes(rawValue);
                     changed[index] = evt.newValue;
-                    value = changed;
+                    value = new Vector4(changed[0], changed[1], changed[2], changed[3]);
                 });
                 Add(axis);
                 return axis;
             }).ToArray();
         }
 
+        static float[] Axes(Vector4 v) => new[] { v.x, v.y, v.z, v.w };
+
         public override void SetValueWithoutNotify(Vector4 newValue)
         {
             rawValue = newValue;
-            for (int i = 0; i < 4; i++) _axes[i].SetValueWithoutNotify(newValue[i]);
+            float[] axes = Axes(newValue);
+            for (int i = 0; i < 4; i++) _axes[i].SetValueWithoutNotify(axes[i]);
         }
     }
 

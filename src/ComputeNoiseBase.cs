@@ -24,9 +24,8 @@ public abstract class ComputeNoiseBase
     public abstract void Dispose();
 
     /// <summary>
-    /// Returns true when a new array was allocated. The comparison is against the stored container,
-    /// the last one that sized the array, so passing that same container always yields false once
-    /// an array exists.
+    /// Returns true when a new array was allocated. The comparison is against a copy of the settings
+    /// that last sized the array, so a container changed in place still counts as a change.
     /// </summary>
     protected bool UpdateResultsArray(NoiseDataContainer ndc)
     {
@@ -56,7 +55,7 @@ public abstract class ComputeNoiseBase
                 break;
         }
 
-        _noiseDataContainer = ndc;
+        _noiseDataContainer = new NoiseDataContainer { Data = ndc.Data };
         return true;
     }
 

@@ -74,8 +74,8 @@ public class UIManager : MonoBehaviour, INoiseGetter
         // default, not a loaded one.
         LoadNoisesFromFiles();
 
-        CurrentNoiseData?.Dispose();
-        // The default is created once and reused when the manager starts again.
+        // The default is created once and reused when the manager starts again, so it is kept.
+        if (CurrentNoiseData != DefaultNoiseData) CurrentNoiseData?.Dispose();
         DefaultNoiseData ??= new NoiseData();
         CurrentNoiseData = DefaultNoiseData;
 

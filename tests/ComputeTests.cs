@@ -57,6 +57,18 @@ public class ComputeTests
     }
 
     [Fact]
+    public void ResultIsResizedWhenTheSameContainerChanges()
+    {
+        NoiseDataContainer ndc = Noise(2, new uint3(16, 8, 1));
+        ComputeCPUNoiseData computer = new(ndc);
+        ndc.Data.Resolution = new uint3(4, 8, 1);
+        computer.OnNoiseUpdate(ndc);
+        computer.Compute();
+        Assert.Equal(32, computer.GetResult().Length);
+        computer.Dispose();
+    }
+
+    [Fact]
     public void GpuUpdateBindsResultsOfTheNoiseSizeAndDispatchesGroupsOf512()
     {
         ComputeGPUNoiseDataNaive computer = new(Noise(2, new uint3(64, 32, 1)));

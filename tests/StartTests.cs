@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class StartTests : PlayerTest
@@ -40,5 +41,18 @@ public class StartTests : PlayerTest
         Do("click Noise Editor", "click Texture Editor");
         Assert.Same(UIManager.CurrentNoiseData.NoisePreview, UIManager.RightPanel.Children().Single());
         Assert.Null(UIManager.TextureEditorUI.TexturePreview.parent);
+    }
+
+    [Fact]
+    public void DefaultNoiseKeepsItsPreviewWhenTheSceneLoadsAgain()
+    {
+        Material preview = Resources.Load<CustomRenderTexture>("Materials/NoisePreviewRT").material;
+        // A scene reload: a new manager in the same process, which keeps the default noise.
+        Player.Quit();
+        Player = new Player();
+
+        Do("click Texture Editor", "click Show Noise Preview");
+        Assert.Same(UIManager.DefaultNoiseData, UIManager.CurrentNoiseData);
+        Assert.True(preview.Buffers["_noiseDataBuffer"].IsValid());
     }
 }

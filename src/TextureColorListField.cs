@@ -46,7 +46,7 @@ public partial class TextureColorListField : CustomListField<TextureColorField>
 
     void AddField(TextureColorField textureColorField)
     {
-        textureColorField.OnValueChanged += delegate (TextureColorStruct thing)
+        textureColorField.OnValueChanged += delegate (TextureColorStruct textureColor)
         {
             OnValueChanged();
         };

@@ -230,10 +230,10 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
         // shows only if the old one was showing.
         if (UIManager.CurrentNoiseData != _noiseData)
         {
-            var shoudHideRightPanel = UIManager.CurrentNoiseData.Visible;
+            var noiseWasVisible = UIManager.CurrentNoiseData.Visible;
             UIManager.CurrentNoiseData.Hide();
             UIManager.CurrentNoiseData = _noiseData;
-            if (shoudHideRightPanel) _noiseData.Show();
+            if (noiseWasVisible) _noiseData.Show();
         }
 
         UIManager.BenchmarkUI.Hide();

@@ -92,15 +92,15 @@ public partial class TextureLoader : VisualElement, IToggleable
         Label titleL = new Label("Load Noises");
         titleL.AddToClassList("grow");
 
-        Button addButton = new Button(() => parent.Remove(this))
+        Button closeButton = new Button(() => parent.Remove(this))
         {
             text = "✖",
         };
-        addButton.AddToClassList("close-button");
+        closeButton.AddToClassList("close-button");
 
         
         titleBar.Add(titleL);
-        titleBar.Add(addButton);
+        titleBar.Add(closeButton);
 
         Add(titleBar);
 

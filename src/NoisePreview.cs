@@ -66,7 +66,7 @@ public partial class NoisePreview : VisualElement, IToggleable, IDisposable
         NoiseDataS data = ndc.Data;
         // Scale is multiplied by the resolution, with w left at 1. A 256x256x1 grid with scale
         // (2,2,2,2) gives (512,512,2,2).
-        data.Scale *= new float4((float3)data.Resolution, 1);
+        data.Scale *= new float4(data.Resolution, 1);
 
 
         // Buffers are rebuilt on each update, so the old ones are released first to avoid leaking

@@ -19,14 +19,13 @@ public partial class TextureColorField : VisualElement, INotifyValueChanged<Text
     {
         get
         {
-            TextureColorStruct out_value = new ()
+            return new()
             {
                 MinValue = MinValue,
                 GradientTop = GradientTop,
                 GradientBot = GradientBot,
                 Color = new float4(Color.r, Color.g, Color.b, Color.a)
             };
-            return out_value;
         }
         set
         {
